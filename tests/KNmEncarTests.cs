@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -18,6 +19,13 @@ namespace KNmEncarBD.Tests
     {
         public readonly StringWriter gSalida = new StringWriter();
         public readonly string gPuerto, gPuertoInactivo;
+
+        /// <summary>
+        /// Every KNmEncar of the run, kept from the collector, which would close their sockets at
+        /// any time: under Mono, a session closed while the host accepts the next connection can
+        /// leave that connection never answered.
+        /// </summary>
+        public readonly List<KNmEncar> gEncars = new List<KNmEncar>();
 
         public Servidores()
         {
@@ -55,6 +63,7 @@ namespace KNmEncarBD.Tests
         KNmEncar Conectar(string pPuerto)
         {
             var lEncar = new KNmEncar();
+            gServidores.gEncars.Add(lEncar);
             lEncar.Set_Appserver("localhost", pPuerto);
             return lEncar;
         }

@@ -25,7 +25,7 @@ namespace KNmEncarWCF
         public static ServidorKNmEncar Abrir(int pPuerto, int pSegundosInactividad, string[] pProveedores)
         {
             // Under Mono each open session holds a pool thread; with too few threads ready, calls
-            // and the idle timer wait seconds for the pool to grow.
+            // wait seconds for the pool to grow.
             ThreadPool.SetMinThreads(100, 100);
 
             var lServidor = new ServidorKNmEncar { SegundosInactividad = pSegundosInactividad, Proveedores = pProveedores };
