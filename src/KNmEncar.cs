@@ -102,13 +102,11 @@ namespace KNmEncarBD
                 var oResult2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return oResult2 == null ? DBNull.Value : oResult2;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException TEx)
             {
-                // The retry after a timeout resends the same delta, so the server may see the
-                // update twice if the first attempt did complete.
-                InicializaServer();
-                var oResult3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return oResult3 == null ? DBNull.Value : oResult3;
+                // The server may have applied the delta before the reply timed out, so it is not
+                // sent again.
+                throw new COMException(TEx.GetType().FullName + Message);
             }
             catch (Exception gEx)
             {
@@ -593,19 +591,11 @@ namespace KNmEncarBD
                 return lRetorno;
 
 			}
-			catch(TimeoutException)
+			catch(TimeoutException TEx)
 			{
-                InicializaServer();
-
-                var oParamsArr = (object[])pDataIN;
-
-                object[] lParamOut;
-
-                int lRetorno = com.EjecutarSQL(oParamsArr, out lParamOut, out pStError);
-
-                pDataOUT = lParamOut;
-
-                return lRetorno;
+                // The statement may have run on the server before the reply timed out, so it is
+                // not run again.
+                throw new COMException(TEx.GetType().FullName + "  " + Message);
 			}
 			catch (Exception gEx)
 			{

@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
 using System.Threading;
 using KNmEncarBD;
 using KNmEncarWCF;
@@ -34,7 +36,7 @@ namespace KNmEncarBD.Tests
             gPuertoInactivo = Abrir(1);
         }
 
-        static string Abrir(int pSegundosInactividad)
+        public static string Abrir(int pSegundosInactividad)
         {
             var lLibre = new TcpListener(IPAddress.Loopback, 0);
             lLibre.Start();
@@ -43,6 +45,20 @@ namespace KNmEncarBD.Tests
 
             ServidorKNmEncar.Abrir(nPuerto, pSegundosInactividad, new[] { "Empleados", "Nomina" });
             return nPuerto.ToString();
+        }
+    }
+
+    /// <summary>
+    /// The stand-in's output, which drops the session of each call but ProgramLogin once its line
+    /// is written: the server has done the call, and its answer is lost.
+    /// </summary>
+    class SalidaSinRespuesta : StringWriter
+    {
+        public override void WriteLine(string pLinea)
+        {
+            base.WriteLine(pLinea);
+            if (!pLinea.StartsWith("ProgramLogin"))
+                OperationContext.Current.Channel.Abort();
         }
     }
 
@@ -274,16 +290,14 @@ namespace KNmEncarBD.Tests
         [Fact]
         public void TrasInactividad_ReconectaConElUltimoIngreso()
         {
-            var lEncars = Inactivas("ana", "ana", "ana", "");
-            int nRegistros, nErrores;
+            var lEncars = Inactivas("ana", "");
+            int nRegistros;
             object lParams = "a", lOwnerData = null;
 
             Assert.Equal("a", lEncars[0].AS_GetRecords("Empleados", -1, out nRegistros, 0, "", ref lParams, ref lOwnerData));
-            Assert.Equal("d", lEncars[1].AS_ApplyUpdates("Empleados", "d", 0, out nErrores, ref lOwnerData));
-            Assert.Equal(1, lEncars[2].EjecutarSQL(new object[] { "SELECT 1" }, out lSalida, out lError));
 
             lParams = "a";
-            var lEx = Assert.Throws<COMException>(() => lEncars[3].AS_GetRecords("Empleados", -1, out nRegistros, 0, "", ref lParams, ref lOwnerData));
+            var lEx = Assert.Throws<COMException>(() => lEncars[1].AS_GetRecords("Empleados", -1, out nRegistros, 0, "", ref lParams, ref lOwnerData));
             Assert.Equal("Usuario no indicado", lEx.Message);
         }
 
@@ -295,6 +309,33 @@ namespace KNmEncarBD.Tests
             Assert.Contains(Inactividad, Assert.Throws<COMException>(() => lEncars[0].AS_GetProviderNames()).Message);
             Assert.Equal(0, lEncars[1].ProgramLogin(new object[] { "ana" }, out lSalida, out lError));
             Assert.NotEqual("", lError);
+        }
+
+        /// <summary>
+        /// On a host of its own, where no login follows the drops.
+        /// </summary>
+        [Fact]
+        public void RespuestaPerdida_NoReenviaLaActualizacion()
+        {
+            string lPuerto = Servidores.Abrir(600);
+            var lEncars = new[] { Ingresar("ana", lPuerto), Ingresar("ana", lPuerto) };
+            var lSinRespuesta = new SalidaSinRespuesta();
+            int nErrores;
+            object lOwnerData = null;
+
+            Console.SetOut(lSinRespuesta);
+            try
+            {
+                Assert.Contains(Inactividad, Assert.Throws<COMException>(() => lEncars[0].EjecutarSQL(new object[] { "INSERT INTO NM_TEMPO VALUES (1)" }, out lSalida, out lError)).Message);
+                Assert.Contains(Inactividad, Assert.Throws<COMException>(() => lEncars[1].AS_ApplyUpdates("Empleados", "d", 0, out nErrores, ref lOwnerData)).Message);
+            }
+            finally
+            {
+                Console.SetOut(TextWriter.Synchronized(gServidores.gSalida));
+            }
+
+            Assert.Single(Regex.Matches(lSinRespuesta.ToString(), "EjecutarSQL sesión"));
+            Assert.Single(Regex.Matches(lSinRespuesta.ToString(), "AS_ApplyUpdates sesión"));
         }
     }
 }
