@@ -53,12 +53,13 @@ namespace KNmEncarBD
         /// </summary>
         private void InicializaServer()
         {
-                // Replaces com with a fresh channel; the old channel is not closed here.
+                // Replaces com with a fresh channel; the old one is aborted first.
+                ((IClientChannel)com).Abort();
                 Set_Appserver(g_valueA, g_valueB );
 
-                // A login result of 1 counts as failure here, and the server's error text is
-                // passed on to the caller.
-                if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+                // A login result of 1, or 0 for a lost connection or timeout, counts as failure
+                // here, and the error text is passed on to the caller.
+                if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) <= 1)
                     throw new COMException(g_Txterror);
         }
 
@@ -360,8 +361,7 @@ namespace KNmEncarBD
             catch (CommunicationException CEx)
             {
                 // On a communication failure or timeout the method returns 0 with the error text
-                // instead of throwing. InicializaServer only throws on 1, so a replay that fails
-                // this way goes on to the retry anyway.
+                // instead of throwing.
                 p_data_out = 0; p_txtError = CEx.Message;
 
                 return 0;
