@@ -10,10 +10,10 @@ namespace KNmEncarBD
     public interface IKNmEncar
     {
         /// <summary>
-        /// Must be called before any other member; it builds the service channel from the two
-        /// values.
+        /// Must be called before any other member; it builds the service channel to the server's
+        /// host and port.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         /// <summary>
         /// The returned session id, output array and error text come straight from the service.

@@ -35,7 +35,7 @@ namespace KNmEncarBD
         /// <summary>
         /// Endpoint arguments from the last Set_Appserver call, reused when the channel is rebuilt.
         /// </summary>
-        string g_valueA, g_valueB;
+        string g_Servidor, g_Puerto;
 
         /// <summary>
         /// User-facing text sent to COM callers when a call fails and is not retried.
@@ -55,7 +55,7 @@ namespace KNmEncarBD
         {
                 // Replaces com with a fresh channel; the old one is aborted first.
                 ((IClientChannel)com).Abort();
-                Set_Appserver(g_valueA, g_valueB );
+                Set_Appserver(g_Servidor, g_Puerto );
 
                 // A login result of 1, or 0 for a lost connection or timeout, counts as failure
                 // here, and the error text is passed on to the caller.
@@ -63,15 +63,15 @@ namespace KNmEncarBD
                     throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
             try
             {
                 // Stored before the channel is built, so a later reconnect uses these values even
                 // if building fails now.
-                g_valueA = valueA;  g_valueB = valueB;
+                g_Servidor = pStServidor;  g_Puerto = pStPuerto;
 
-                com = new ServiceWrapper<IKNmEncarWCF>(valueA, valueB).Channel;
+                com = new ServiceWrapper<IKNmEncarWCF>(pStServidor, pStPuerto).Channel;
             }
             catch
             {
