@@ -100,8 +100,8 @@ namespace KNmEncarBD
                 // One reconnect and retry only. If the second call also fails, its exception
                 // reaches the COM caller unwrapped.
                 InicializaServer();
-                var oResult2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return oResult2 == null ? DBNull.Value : oResult2;
+                oResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return oResult == null ? DBNull.Value : oResult;
             }
             catch (System.TimeoutException TEx)
             {
@@ -504,9 +504,7 @@ namespace KNmEncarBD
 			{
 				var oParamsArr = (object[])pDataIN;
 				
-				var lRetorno = com.GenerarRMT(oParamsArr );
-
-                return lRetorno;
+				return com.GenerarRMT(oParamsArr );
 
 			}	
 			catch(FaultException Fx)
