@@ -322,6 +322,7 @@ namespace KNmEncarBD.Tests
             var lSinRespuesta = new SalidaSinRespuesta();
             int nErrores;
             object lOwnerData = null;
+            var lSalidaAnterior = Console.Out;
 
             Console.SetOut(lSinRespuesta);
             try
@@ -331,7 +332,7 @@ namespace KNmEncarBD.Tests
             }
             finally
             {
-                Console.SetOut(TextWriter.Synchronized(gServidores.gSalida));
+                Console.SetOut(lSalidaAnterior);
             }
 
             Assert.Single(Regex.Matches(lSinRespuesta.ToString(), "EjecutarSQL sesión"));
